@@ -1,4 +1,4 @@
-using System; using System.Collections.Generic; using System.IO; using System.Linq; using System.Text.RegularExpressions; using BepInEx; using PEAKSkinCatalog; using TMPro; using UnityEngine; using UnityEngine.UI; using Xunit;
+using System; using System.Collections.Generic; using System.IO; using System.Linq; using System.Reflection.Emit; using System.Text.RegularExpressions; using BepInEx; using HarmonyLib; using PEAKSkinCatalog; using TMPro; using UnityEngine; using UnityEngine.UI; using Xunit;
 // The Harmony patches are static and only one picker may be installed, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization=true)]
 /// <summary>
@@ -28,7 +28,15 @@ public sealed class CatalogTests:IDisposable {
   Start(); Add("red"); Frame();
   Assert.Same(plugin,CatalogPlugin.Instance); Assert.Matches(@"(?s)\[Appearance\].*SelectedSkinId = \n.*\[General\].*Enabled = True",ConfigText);
   Assert.Contains("Shared skin catalog ready",log.ToString()); Assert.Equal("Outfit0 Outfit1 Outfit2 RED|RED",Grid());
+  // A game update that the grid patch refuses leaves no half-started catalog behind, and enabling the plug-in again retries.
+  plugin.enabled=false; var update=new Harmony("test.game.update"); update.Patch(AccessTools.Method(typeof(PassportManager),"SetButtons"),transpiler:new HarmonyMethod(typeof(CatalogTests),nameof(UpdatedGrid)));
+  try{ Assert.ThrowsAny<Exception>(()=>plugin.enabled=true); Frame(); }finally{ update.UnpatchSelf(); }
+  plugin.enabled=false; plugin.enabled=true; Add("blue"); Frame(); Assert.Equal("Outfit0 Outfit1 Outfit2 BLUE|BLUE",Grid());
  }
+ /// <summary>
+ /// Stands for a game update whose SetButtons reads the outfit list twice.
+ /// </summary>
+ static IEnumerable<CodeInstruction> UpdatedGrid(IEnumerable<CodeInstruction> code)=>new[]{new CodeInstruction(OpCodes.Call,AccessTools.PropertyGetter(typeof(Zorro.Core.Singleton<Customization>),"Instance")),new CodeInstruction(OpCodes.Ldc_I4_1),new CodeInstruction(OpCodes.Callvirt,AccessTools.Method(typeof(Customization),"GetList")),new CodeInstruction(OpCodes.Pop)}.Concat(code);
  [Fact] public void RegisterRefusesBadInputAndLeavesNothingRegistered(){
   Start(); Add("a.b_c-1");
   foreach(var id in new[]{"","a b","a.b_c-1"})Assert.Throws<ArgumentException>(()=>Add(id));
