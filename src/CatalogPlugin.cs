@@ -5,7 +5,7 @@ namespace PEAKSkinCatalog { [BepInPlugin(Guid,"PEAK Skin Catalog","1.0.0")][Defa
  /// <summary>
  /// Returns early if Awake has not bound config yet, or a live registry exists. A second picker
  /// while one is installed would throw, since the picker allows only one instance.
- /// A picker that cannot patch the Passport disposes the new registry, so no half-started catalog stays live and OnEnable retries.
+ /// If the picker cannot patch the Passport, the new registry is disposed, so no half-started catalog stays live and OnEnable retries.
  /// </summary>
  void StartCatalog(){ if(selected==null||(Registry!=null&&!Registry.IsDisposed))return; Instance=this; Registry=new SkinRegistry(selected.Value,id=>{selected.Value=id;Config.Save();},m=>Logger.LogError(m)); Registry.Enabled=catalogEnabled.Value; try{picker=new PassportSkinPicker(Registry);}catch{Registry.Dispose();throw;} Logger.LogInfo("Shared skin catalog ready. Providers register by stable ID; no fixed skin count.");}
  void OnEnable(){StartCatalog();}
