@@ -9,10 +9,10 @@ namespace PEAKSkinCatalog { public sealed class PassportSkinPicker:IDisposable {
   // If any patch fails, Dispose unpatches whatever was already applied before the exception
   // propagates.
   this.registry=registry;harmony=new Harmony("garbevex.peak.skin.catalog.passport");current=this;try{
-   harmony.Patch(AccessTools.Method(typeof(PassportManager),"SetButtons",null,null),null,null,Patch("GridListTranspiler"));
-   harmony.Patch(AccessTools.Method(typeof(PassportManager),"SetActiveButton",null,null),Patch("ActivePrefix"));
-   harmony.Patch(AccessTools.Method(typeof(PassportManager),"SetOption",null,null),Patch("OptionPrefix"));
-   harmony.Patch(AccessTools.Method(typeof(PassportButton),"SetButton",null,null),null,Patch("ButtonPostfix"));
+   harmony.Patch(AccessTools.Method(typeof(PassportManager),"SetButtons"),null,null,Patch("GridListTranspiler"));
+   harmony.Patch(AccessTools.Method(typeof(PassportManager),"SetActiveButton"),Patch("ActivePrefix"));
+   harmony.Patch(AccessTools.Method(typeof(PassportManager),"SetOption"),Patch("OptionPrefix"));
+   harmony.Patch(AccessTools.Method(typeof(PassportButton),"SetButton"),null,Patch("ButtonPostfix"));
   }catch{Dispose();throw;}
  }
  static HarmonyMethod Patch(string name){return new HarmonyMethod(typeof(PassportSkinPicker),name);}
@@ -21,8 +21,8 @@ namespace PEAKSkinCatalog { public sealed class PassportSkinPicker:IDisposable {
  /// constructor unpatch everything.
  /// </summary>
  static IEnumerable<CodeInstruction> GridListTranspiler(IEnumerable<CodeInstruction> instructions){
-  var original=AccessTools.Method(typeof(Customization),"GetList",null,null);
-  var replacement=AccessTools.Method(typeof(PassportSkinPicker),"GetPassportOptions",null,null);int count=0;
+  var original=AccessTools.Method(typeof(Customization),"GetList");
+  var replacement=AccessTools.Method(typeof(PassportSkinPicker),"GetPassportOptions");int count=0;
   foreach(var instruction in instructions){ if(instruction.Calls(original)){instruction.opcode=OpCodes.Call;instruction.operand=replacement;count++;}yield return instruction;}
   if(count!=1)throw new InvalidOperationException("Unsupported Passport grid: expected exactly one GetList call; found "+count);
  }
