@@ -77,8 +77,8 @@ namespace PEAKSkinCatalog { public sealed class PassportSkinPicker:IDisposable {
  /// This avoids calling SetButtons every frame.
  /// </summary>
  public void Refresh(PassportManager manager){
-  if(!manager||!manager.isOpen)return; int effective=Singleton<Customization>.Instance.GetList(Customization.Type.Outfit).Length;
-  if(lastManager==manager&&lastRevision==registry.Revision&&lastCount==effective)return;lastManager=manager;lastRevision=registry.Revision;lastCount=effective;
+  if(!manager||!manager.isOpen)return; int vanillaCount=Singleton<Customization>.Instance.GetList(Customization.Type.Outfit).Length;
+  if(lastManager==manager&&lastRevision==registry.Revision&&lastCount==vanillaCount)return;lastManager=manager;lastRevision=registry.Revision;lastCount=vanillaCount;
   // Buttons destroyed by Unity compare false and are dropped from the label cache.
   manager.SetButtons(true); foreach(var key in labels.Keys.Where(k=>!k).ToArray())labels.Remove(key);
  }
